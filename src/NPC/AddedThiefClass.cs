@@ -1,0 +1,25 @@
+using Assets.Scripts;
+using UnityEngine;
+
+namespace NPC
+{
+    public class AddedThiefClass : AddedBehaviourClass
+    {
+        internal ThiefBehaviour SelfBehaviour;
+        private readonly RestaurantGM _localGm;
+
+        internal AddedThiefClass(RectTransform rectTransform, ThiefBehaviour thiefBehaviour, RestaurantGM localGm)
+        {
+            SelfRectTransform = rectTransform;
+            SelfBehaviour = thiefBehaviour;
+            _localGm = localGm;
+        }
+
+        internal bool InspectSelf()
+        {
+            if (SelfBehaviour != null) return false;
+            _localGm.ThiefStructList.Remove(this);
+            return true;
+        }
+    }
+}
