@@ -1,4 +1,3 @@
-using SimpleUi;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-using Assets.Scripts.DataGM;
+using static Assets.Scripts.DataGM;
 using UnityEngine;
 
 namespace OfflineReward

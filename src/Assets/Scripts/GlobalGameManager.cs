@@ -551,10 +551,10 @@ namespace Assets.Scripts
         internal void ManagerIconUpdate()
         {
             ManagerStore managerStore = null;
-            // The index is cast to AttachedTo, so that enum's order must match the restaurant
+            // The index is cast to BuildingsEnum, so that enum's order must match the restaurant
             // order. Only the first matching manager is used, and entries with no
             // ManagerBehavioursList are skipped.
-            foreach (var manager in _managerStore.Where(m => m.ManagerBehavioursList != null && m.ManagerBehavioursList.AttachedTo == (AttachedTo)CurrentSubSceneIndex))
+            foreach (var manager in _managerStore.Where(m => m.ManagerBehavioursList != null && m.ManagerBehavioursList.AttachedTo == (BuildingsEnum)CurrentSubSceneIndex))
             {
                 managerStore = manager;
                 break;

@@ -1,6 +1,5 @@
 using Ads;
 using AdsReward;
-using DataGlobalManager;
 using DG.Tweening;
 using DG.Tweening.Core;
 using DG.Tweening.Plugins.Options;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Assets.BusinessTycoon.Scripts;
 using Assets.Scripts.NPC;
-using Assets.Scripts.OfflineReward;
+using OfflineReward;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,0 +1,9 @@
+namespace IAP
+{
+    public enum IAPSize
+    {
+        SmallGemPack,
+        MiddleGemPack,
+        BigGemPack
+    }
+}

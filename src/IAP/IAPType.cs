@@ -1,0 +1,9 @@
+namespace IAP
+{
+    public enum IAPType
+    {
+        Consumbale,
+        NonConsumable,
+        Subscription
+    }
+}
