@@ -106,9 +106,11 @@ namespace UnityEngine.Purchasing
 
         internal static void Later(Action action)
         {
+            int frame = Time.frameCount;
             Action once = null;
             once = () =>
             {
+                if (Time.frameCount <= frame) return;
                 PlayerLoop.Tick -= once;
                 action();
             };

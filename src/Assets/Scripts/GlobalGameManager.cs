@@ -546,6 +546,7 @@ namespace Assets.Scripts
         internal void RestaurantNameUpdate()
         {
             _restaurantNameText.text = _restaurantGM[CurrentSubSceneIndex].RestaurantName;
+            StartCoroutine(CheckOnBgForRestaurantName());
         }
 
         internal void ManagerIconUpdate()

@@ -170,6 +170,7 @@ namespace Assets.Scripts
                 tmpTickValue += item.CurrentTickValue;
             }
             _tickValue = tmpTickValue;
+            UpdateRestaurantHappinessValue();
         }
 
         internal void UpdateRestaurantHappinessValue()
