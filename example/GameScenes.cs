@@ -153,6 +153,7 @@ namespace Example
             var item = row.AddComponent<UpgradeStoreItem>();
             var perSecond = Ui("PerSecond", row.transform);
             var upgrade = Button("UpgradeButton", row.transform, "Upgrade");
+            upgrade.interactable = false;
             var lockOverlay = Ui("Lock", row.transform);
             Set(item, "_itemName", Text("Name", row.transform, ""));
             Set(item, "_itemImage", Image("Image", row.transform));
@@ -175,6 +176,7 @@ namespace Example
             var row = Ui("ManagerRow", parent, 0, 0, 900, 140);
             var item = row.AddComponent<ManagerStoreItem>();
             var upgrade = Button("UpgradeButton", row.transform, "Upgrade");
+            upgrade.interactable = false;
             var lockOverlay = Ui("Lock", row.transform);
             var progress = Image("Progress", row.transform);
             progress.fillAmount = 0f;
@@ -187,7 +189,9 @@ namespace Example
             Set(item, "_assignTimeLeftMeshProUgui", Text("TimeLeft", row.transform, "00:00:00"));
             Set(item, "_unlockPriceText", Text("UnlockPrice", lockOverlay.transform, ""));
             Set(item, "_lockGameObject", lockOverlay);
-            Set(item, "_assignButton", Button("AssignButton", row.transform, "Assign"));
+            var assign = Button("AssignButton", row.transform, "Assign");
+            assign.interactable = false;
+            Set(item, "_assignButton", assign);
             Set(item, "_unassignButton", Button("UnassignButton", row.transform, "Unassign"));
             Set(item, "_upgradeButton", upgrade);
             Set(item, "_unlockButton", Button("UnlockButton", lockOverlay.transform, "Unlock"));

@@ -147,6 +147,15 @@ namespace Example
             return scale;
         }
 
-        public static string Path(GameObject o) => o.transform.parent == null ? o.name : Path(o.transform.parent.gameObject) + "/" + o.name;
+        /// <summary>The names from the root; a later sibling of the same name gets #2, #3 and so on.</summary>
+        public static string Path(GameObject o)
+        {
+            var parent = o.transform.parent;
+            if (parent == null) return o.name;
+            int same = 1;
+            for (int i = 0; parent.GetChild(i) != o.transform; i++)
+                if (parent.GetChild(i).name == o.name) same++;
+            return Path(parent.gameObject) + "/" + o.name + (same > 1 ? "#" + same : "");
+        }
     }
 }

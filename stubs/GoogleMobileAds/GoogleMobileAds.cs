@@ -67,19 +67,13 @@ namespace GoogleMobileAds.Api
         private float _playingUntil = -1f;
         private string _unitId;
 
-        public static RewardBasedVideoAd Instance
+        static RewardBasedVideoAd()
         {
-            get
-            {
-                if (_instance == null)
-                {
-                    _instance = new RewardBasedVideoAd();
-                    PlayerLoop.Tick += _instance.Tick;
-                    PlayerLoop.ResetHooks += () => { PlayerLoop.Tick -= _instance.Tick; _instance = null; };
-                }
-                return _instance;
-            }
+            PlayerLoop.Tick += () => _instance?.Tick();
+            PlayerLoop.ResetHooks += () => _instance = null;
         }
+
+        public static RewardBasedVideoAd Instance => _instance ??= new RewardBasedVideoAd();
 
         public event EventHandler<Reward> OnAdRewarded;
         public event EventHandler<EventArgs> OnAdClosed;

@@ -104,18 +104,21 @@ namespace UnityEngine.Purchasing
             Later(() => listener.OnInitialized(store, store));
         }
 
-        internal static void Later(Action action)
+        private static readonly List<(int frame, Action action)> Pending = new List<(int, Action)>();
+
+        static UnityPurchasing()
         {
-            int frame = Time.frameCount;
-            Action once = null;
-            once = () =>
+            PlayerLoop.Tick += () =>
             {
-                if (Time.frameCount <= frame) return;
-                PlayerLoop.Tick -= once;
-                action();
+                var due = Pending.Where(p => p.frame < Time.frameCount).ToList();
+                Pending.RemoveAll(due.Contains);
+                due.ForEach(p => PlayerLoop.Guard(p.action));
             };
-            PlayerLoop.Tick += once;
+            PlayerLoop.ResetHooks += Pending.Clear;
         }
+
+        /// <summary>Answers on a later frame, as a store does.</summary>
+        private static void Later(Action action) => Pending.Add((Time.frameCount, action));
 
         private sealed class Store : IStoreController, IExtensionProvider, IAppleExtensions
         {

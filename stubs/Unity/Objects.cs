@@ -15,7 +15,18 @@ namespace UnityEngine
         internal bool Destroyed;
         internal event Action DestroyedEvent;
 
-        public string name { get; set; }
+        private string _name;
+
+        /// <summary>A component's name is its object's.</summary>
+        public string name
+        {
+            get => this is Component c && c.gameObject != null ? c.gameObject.name : _name;
+            set
+            {
+                if (this is Component c && c.gameObject != null) c.gameObject.name = value;
+                else _name = value;
+            }
+        }
 
         public static bool operator ==(Object a, Object b)
         {
@@ -84,7 +95,6 @@ namespace UnityEngine
         internal Component AddComponentInternal(Component c)
         {
             c.gameObject = this;
-            c.name = name;
             Components.Add(c);
             return c;
         }

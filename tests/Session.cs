@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using Assets.Scripts;
+using Example;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>
+    /// One run of the example player in this process, with its own PlayerPrefs file and game time.
+    /// A new session starts as a new process would: no objects, the game's statics at their start.
+    /// </summary>
+    public sealed class Session : IDisposable
+    {
+        public readonly string Prefs;
+        public Player Player;
+        private readonly StringWriter _output = new StringWriter();
+        private readonly TextWriter _console = Console.Out;
+
+        public Session(string prefs = null, Action beforeStart = null)
+        {
+            Prefs = prefs ?? Path.Combine(Path.GetTempPath(), $"tycoon-{Guid.NewGuid():N}.json");
+            Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_FILE", Prefs);
+            PlayerLoop.Reset();
+            foreach (var field in typeof(GlobalGameManager).Assembly.GetTypes()
+                         .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+                         .Where(f => !f.IsLiteral && !f.IsInitOnly && !f.DeclaringType.IsGenericTypeDefinition))
+            {
+                var type = field.FieldType;
+                if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(System.Collections.Generic.List<>)) field.SetValue(null, Activator.CreateInstance(type));
+                else if (type.IsValueType || type.IsInterface || typeof(Delegate).IsAssignableFrom(type) || typeof(UnityEngine.Object).IsAssignableFrom(type)) field.SetValue(null, null);
+            }
+            UnityEngine.Random.InitState(7);
+            beforeStart?.Invoke();
+            Console.SetOut(_output);
+            Player = new Player();
+            Player.Wait(0.5f);
+        }
+
+        /// <summary>Runs the player's commands, then returns the screen.</summary>
+        public string Do(params string[] commands)
+        {
+            foreach (var command in commands) Assert.True(Player.Do(command), command);
+            return Player.Screen();
+        }
+
+        public string Screen => Player.Screen();
+        public string Output => _output.ToString();
+
+        /// <summary>The text the screen shows at a path ending in the given one.</summary>
+        public string Text(string path)
+        {
+            var match = Regex.Match(Screen, "^\\S*" + Regex.Escape(path) + ": (.*?)( \\(x[0-9.]+\\))?$", RegexOptions.Multiline);
+            return match.Success ? match.Groups[1].Value : null;
+        }
+
+        public int Dollars => int.Parse(Text("DollarsCounter/Count"));
+        public int Gems => int.Parse(Text("GemsCounter/Count"));
+
+        /// <summary>Quits, then starts the game again on the same saves.</summary>
+        public Session Restart(Action beforeStart = null)
+        {
+            Do("quit");
+            Console.SetOut(_console);
+            return new Session(Prefs, beforeStart);
+        }
+
+        /// <summary>Runs frames until the condition holds, at most the given game time.</summary>
+        public bool WaitFor(Func<bool> condition, float seconds)
+        {
+            for (float t = 0f; t < seconds; t += Player.FrameSeconds)
+            {
+                if (condition()) return true;
+                PlayerLoop.Step(Player.FrameSeconds);
+            }
+            return condition();
+        }
+
+        public void Dispose()
+        {
+            Console.SetOut(_console);
+            PlayerLoop.Reset();
+            File.Delete(Prefs);
+        }
+    }
+}
