@@ -128,5 +128,118 @@ namespace Tests
             using var game = first.Restart();
             Assert.Contains("UpgradeRow(Clone)#2/Stars: 5 stars", game.Do("click UpgradesButton", "wait 1"));
         }
+        [Fact]
+        public void Job06_ALockedDishUnlocksWhenTheChefReachesItsLevel()
+        {
+            using var game = new Session();
+            ConsumablesGM.DollarsCount = 100;
+            var screen = game.Do("click UpgradesButton", "wait 1");
+            Assert.Contains("UpgradeRow(Clone)#3/Lock/FoodName: Fries", screen);
+            Assert.Contains("[Game/UpgradeStore/Panel/Content/UpgradeRow(Clone)#3/UpgradeButton] \"Upgrade\" (disabled)", screen);
+            screen = game.Do("click UpgradeRow(Clone)/UpgradeButton", "wait 0.5");
+            Assert.Equal(25, game.Dollars);
+            Assert.DoesNotContain("UpgradeRow(Clone)#3/Lock", screen);
+            Assert.Contains("UpgradeRow(Clone)#3/Stars: 1 stars", screen);
+            Assert.Contains("UpgradeRow(Clone)#3/PerSecond/Value: $ 15", screen);
+        }
+
+        [Fact]
+        public void Job07_TheManagerStoreShowsARowPerManagerWithItsPrices()
+        {
+            using var game = new Session();
+            var screen = game.Do("click ManagersButton", "wait 1");
+            Assert.Contains("ManagerRow(Clone)/Name: Anna", screen);
+            Assert.Contains("ManagerRow(Clone)/Portrait <Anna>", screen);
+            Assert.Contains("ManagerRow(Clone)/Lock/UnlockPrice: 100", screen);
+            Assert.Contains("ManagerRow(Clone)/UpgradeCost: $ 100", screen);
+            Assert.Contains("ManagerRow(Clone)/AssignCost: $ 50", screen);
+            Assert.Contains("ManagerRow(Clone)#2/Name: Boris", screen);
+            Assert.DoesNotContain("ManagerRow", game.Do("click ManagersCloseButton", "wait 1"));
+        }
+
+        [Fact]
+        public void Job08_UnlockingAndUpgradingAManagerIsPaidAndSaved()
+        {
+            using var first = new Session();
+            first.Do("click ManagersButton", "wait 1", "click ManagerRow(Clone)/Lock/UnlockButton");
+            Assert.Contains("ManagerRow(Clone)/Lock/UnlockPrice", first.Screen);
+
+            ConsumablesGM.DollarsCount = 500;
+            var screen = first.Do("click ManagerRow(Clone)/Lock/UnlockButton", "wait 0.2");
+            Assert.Equal(400, first.Dollars);
+            Assert.DoesNotContain("ManagerRow(Clone)/Lock", screen);
+            Assert.Contains("ManagerRow(Clone)/Stars: 1 stars", screen);
+            screen = first.Do("click ManagerRow(Clone)/UpgradeButton", "wait 0.2");
+            Assert.Equal(300, first.Dollars);
+            Assert.Contains("ManagerRow(Clone)/Stars: 2 stars", screen);
+            Assert.Contains("ManagerRow(Clone)/UpgradeCost: $ 225", screen);
+
+            using var game = first.Restart();
+            screen = game.Do("click ManagersButton", "wait 1");
+            Assert.Contains("ManagerRow(Clone)/Stars: 2 stars", screen);
+            Assert.Contains("ManagerRow(Clone)#2/Lock/UnlockPrice", screen);
+        }
+
+        [Fact]
+        public void Job09_AnAssignedManagerServesCustomersAndShowsItsPortraitUntilUnassigned()
+        {
+            using var game = new Session();
+            ConsumablesGM.DollarsCount = 1000;
+            game.Do("click ManagersButton", "wait 1", "click ManagerRow(Clone)/Lock/UnlockButton", "wait 0.2");
+            ConsumablesGM.DollarsCount = 0;
+            var screen = game.Do("click ManagerRow(Clone)/AssignButton");
+            Assert.Contains("DollarsCounter/Count: 0 (x", game.Do("wait 0.1"));
+            Assert.DoesNotContain("ManagerIcon", screen);
+
+            ConsumablesGM.DollarsCount = 99;
+            screen = game.Do("wait 0.2", "click ManagerRow(Clone)/AssignButton", "wait 2");
+            Assert.Equal(49, game.Dollars);
+            Assert.Contains("[Game/ManagerStore/Panel/Content/ManagerRow(Clone)/UnassignButton]", screen);
+            Assert.Matches("ManagerRow\\(Clone\\)/TimeLeft: 00:01:0[0-9]", screen);
+            Assert.Contains("Game/HUD/ManagerIcon/Portrait <Anna>", screen);
+            Assert.Contains("[Game/ManagerStore/Panel/Content/ManagerRow(Clone)#2/AssignButton] \"Assign\" (disabled)", screen);
+            Assert.True(game.WaitFor(() => game.Screen.Contains("ManagerIcon/Portrait/EyesClosed"), 5f), "the portrait blinks");
+            Assert.True(game.WaitFor(() => game.Dollars > 49, 60f), "the manager serves customers");
+
+            screen = game.Do("click UnassignButton", "wait 0.2");
+            Assert.DoesNotContain("ManagerIcon", screen);
+            Assert.Contains("ManagerRow(Clone)/TimeLeft: 00:00:00", screen);
+        }
+
+        [Fact]
+        public void Job10_ACustomerTappedWhileWaitingEatsRatesAndPays()
+        {
+            using var game = new Session();
+            Assert.True(game.WaitFor(() => game.Tappable("Customer") != null, 30f), "a customer comes and waits");
+            var customer = game.Tappable("Customer");
+            string Path() => Example.Player.Path(customer);
+            Assert.Matches(System.Text.RegularExpressions.Regex.Escape(Path()) + "/HappinessBar/Fill: [0-9]+% full", game.Screen);
+            var screen = game.Do("click " + Path());
+            Assert.Contains(Path() + "/FoodIcon <", screen);
+            Assert.Contains("(sound) Served", screen);
+            Assert.True(game.WaitFor(() => game.Screen.Contains(Path() + "/Stars: 1 stars"), 5f), "the customer rates");
+            Assert.True(game.WaitFor(() => game.Screen.Contains("DollarFly(Clone)/Label: +$"), 5f), "dollars fly to the counter");
+            Assert.True(game.WaitFor(() => game.Dollars == 10, 5f), "the dish pays");
+            Assert.True(game.WaitFor(() => game.Text("HappinessCounter/Count") == "2", 5f), "happiness flies to its counter");
+            Assert.True(game.WaitFor(() => customer == null, 30f), "the customer leaves");
+            Assert.True(game.WaitFor(() => !game.Screen.Contains("Customer"), 120f), "unserved customers leave");
+        }
+
+        [Fact]
+        public void Job11_AThiefStealsUntilTappedAndGivesPartBack()
+        {
+            using var game = new Session();
+            ConsumablesGM.DollarsCount = 2000;
+            Assert.True(game.WaitFor(() => game.Tappable("Thief") != null, 120f), "a thief comes");
+            var thief = game.Tappable("Thief");
+            Assert.True(game.WaitFor(() => game.Text("GoldFlash") == "Thief!", 2f), "the counter flashes");
+            game.Player.Wait(3f);
+            Assert.Contains(Example.Player.Path(thief) + "/Dialog/Text:", game.Screen);
+            int before = game.Dollars;
+            Assert.True(before < 2000);
+            var screen = game.Do("click " + Example.Player.Path(thief), "wait 0.1");
+            Assert.True(game.Dollars > before);
+            Assert.Contains("(sound) Thief caught", screen);
+        }
     }
 }

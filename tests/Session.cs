@@ -63,6 +63,10 @@ namespace Tests
         public int Dollars => int.Parse(Text("DollarsCounter/Count"));
         public int Gems => int.Parse(Text("GemsCounter/Count"));
 
+        /// <summary>The first visible object of that name that takes taps now.</summary>
+        public GameObject Tappable(string name) => Player.Visible().FirstOrDefault(o => o.name.StartsWith(name) &&
+            o.GetComponent<UnityEngine.UI.Image>()?.raycastTarget == true && o.GetComponent<UnityEngine.EventSystems.IPointerClickHandler>() != null);
+
         /// <summary>Quits, then starts the game again on the same saves.</summary>
         public Session Restart(Action beforeStart = null)
         {

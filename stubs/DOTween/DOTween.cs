@@ -39,23 +39,39 @@ namespace DG.Tweening
 
         internal virtual void Apply(float progress) { }
 
-        /// <summary>Advances the tween; true once it has ended.</summary>
+        private bool _inUpdate, _killPending;
+
+        /// <summary>Advances the tween; true once it has ended. A kill from its own callbacks calls OnKill once they return.</summary>
         internal virtual bool Step(float dt)
         {
             if (Killed) return true;
-            if (!Started)
+            _inUpdate = true;
+            try
             {
-                Started = true;
-                Startup();
-                Call(StartCallback);
-                if (Killed) return true;
+                if (!Started)
+                {
+                    Started = true;
+                    Startup();
+                    Call(StartCallback);
+                }
+                if (!Killed)
+                {
+                    Elapsed += dt;
+                    float t = Duration <= 0f ? 1f : Math.Min(1f, Elapsed / Duration);
+                    Apply(Eased(t));
+                    Call(UpdateCallback);
+                    if (!Killed && t >= 1f) Finish();
+                }
             }
-            Elapsed += dt;
-            float t = Duration <= 0f ? 1f : Math.Min(1f, Elapsed / Duration);
-            Apply(Eased(t));
-            Call(UpdateCallback);
-            if (Killed) return true;
-            if (t >= 1f) Finish();
+            finally
+            {
+                _inUpdate = false;
+            }
+            if (_killPending)
+            {
+                _killPending = false;
+                Call(KillCallback);
+            }
             return Killed;
         }
 
@@ -97,7 +113,8 @@ namespace DG.Tweening
                 return;
             }
             Killed = true;
-            Call(KillCallback);
+            if (_inUpdate) _killPending = true;
+            else Call(KillCallback);
         }
 
         private static void Call(TweenCallback callback)
