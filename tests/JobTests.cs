@@ -1,4 +1,7 @@
+using System;
 using System.Linq;
+using System.Net;
+using UniRx;
 using Assets.Scripts;
 using UnityEngine;
 using Xunit;
@@ -240,6 +243,194 @@ namespace Tests
             var screen = game.Do("click " + Example.Player.Path(thief), "wait 0.1");
             Assert.True(game.Dollars > before);
             Assert.Contains("(sound) Thief caught", screen);
+        }
+        [Fact]
+        public void Job12_AManagerWorkingWhileTheGameWasShutEarnsAnOfflineReward()
+        {
+            using var first = new Session();
+            ConsumablesGM.DollarsCount = 150;
+            first.Do("click ManagersButton", "wait 1", "click ManagerRow(Clone)/Lock/UnlockButton", "wait 0.2", "click ManagerRow(Clone)/AssignButton", "wait 1");
+            Assert.Equal(0, first.Dollars);
+
+            using var game = first.Restart(() => Session.SaveLogoutTime(System.DateTime.Now.AddSeconds(-30)));
+            var screen = game.Do("wait 1");
+            Assert.Contains("Game/OfflinePopup/Title: While you were away", screen);
+            Assert.Matches("Game/OfflinePopup/Dollars: 5[34]\n", screen);
+            Assert.Matches("HappinessCounter/Count: 2[01]\n", screen);
+            int reward = int.Parse(game.Text("OfflinePopup/Dollars"));
+            screen = game.Do("click CollectButton", "wait 1");
+            Assert.True(game.Dollars >= reward);
+            Assert.DoesNotContain("OfflinePopup", screen);
+        }
+
+        [Fact]
+        public void Job13_BoostPacksSwapGemsForDollarsAndPulseWhenGemsAreShort()
+        {
+            using var game = new Session();
+            var screen = game.Do("click BoostsButton", "wait 1");
+            Assert.Contains("Pack1/Dollars: 100", screen);
+            Assert.Contains("Pack4/Gems: 50", screen);
+            screen = game.Do("click Pack1", "wait 0.1");
+            Assert.Contains("GemsCounter/Count: 0 (x", screen);
+            Assert.Contains("[Game/BoostsStore/Panel/Pack1] \"Buy\" (x0.", screen);
+            Assert.Equal(0, game.Dollars);
+
+            ConsumablesGM.GemsCount = 12;
+            screen = game.Do("wait 1", "click Pack2");
+            Assert.Equal(250, game.Dollars);
+            Assert.Equal(2, game.Gems);
+            Assert.Contains("(sound) Upgrade", screen);
+            Assert.DoesNotContain("BoostsStore", game.Do("click BoostsCloseButton", "wait 1"));
+        }
+
+        [Fact]
+        public void Job14_GemPacksShowStorePricesAndAnUnpaidPurchaseAddsNoGems()
+        {
+            using var game = new Session();
+            var screen = game.Do("click GemsButton", "wait 1");
+            Assert.Contains("SmallGemPack/Gems: 50", screen);
+            Assert.Contains("SmallGemPack/Price: 0.99USD", screen);
+            Assert.Contains("BigGemPack/Price: 7.99USD", screen);
+            game.Do("click MiddleGemPack", "wait 0.1");
+            Assert.Contains("Store: purchase of gems_middle answered unpaid", game.Output);
+            Assert.Equal(0, game.Gems);
+            game.Do("click RestoreButton", "wait 0.1");
+            Assert.Contains("Store: restore found no purchases", game.Output);
+            Assert.Equal(0, game.Gems);
+        }
+
+        [Fact]
+        public void Job15_ARewardedVideoMutesTheMusicFreezesTimeAndPaysGems()
+        {
+            using var game = new Session();
+            var screen = game.Do("click GemsButton", "wait 1");
+            Assert.Contains("[Game/GemStore/Panel/WatchVideoButton] \"Watch video\"\n", screen);
+            Assert.Contains("WatchVideoButton/Gems: 10", screen);
+            screen = game.Do("click WatchVideoButton", "wait 0.1");
+            Assert.Contains("Ad: rewarded video rewarded shown", game.Output);
+            Assert.DoesNotContain("(sound)", screen);
+            Assert.Contains("WatchVideoButton] \"Watch video\" (disabled)", screen);
+            Assert.Equal(0f, Time.timeScale);
+            float frozen = Time.time;
+            game.Do("wait 2.5");
+            Assert.Equal(frozen, Time.time, 2);
+            screen = game.Do("wait 1");
+            Assert.Contains("Ad: rewarded video rewarded hidden", game.Output);
+            Assert.Equal(10, game.Gems);
+            Assert.Equal(1f, Time.timeScale);
+            Assert.Contains("(sound) Menu tune", screen);
+        }
+
+        [Fact]
+        public void Job16_AnAdOfferMakesOneUpgradeFreeForAVideoUntilItIsWithdrawn()
+        {
+            using var game = new Session();
+            game.Player.Wait(121f);
+            var screen = game.Do("click UpgradesButton", "wait 1");
+            var offer = System.Text.RegularExpressions.Regex.Match(screen, "(UpgradeRow\\(Clone\\)[#0-9]*)/Cost: Free");
+            Assert.True(offer.Success, "one upgrade is offered for a video");
+            var row = offer.Groups[1].Value;
+            Assert.Matches(System.Text.RegularExpressions.Regex.Escape(row) + "/UpgradeButton\\] \"Watch Ads\" \\(x1\\.", game.Do("wait 0.1"));
+            var stars = game.Text(row + "/Stars");
+            screen = game.Do("click " + row + "/UpgradeButton", "wait 4");
+            Assert.Contains("Ad: rewarded video rewarded shown", game.Output);
+            Assert.NotEqual(stars, game.Text(row + "/Stars"));
+            Assert.DoesNotContain("Cost: Free", screen);
+            Assert.Equal(0, game.Gems);
+
+            game.Player.Wait(121f);
+            Assert.Contains("Cost: Free", game.Screen);
+            game.Player.Wait(60f);
+            Assert.DoesNotContain("Cost: Free", game.Screen);
+        }
+
+        [Fact]
+        public void Job17_BannerAndInterstitialAdsShowAndHide()
+        {
+            using var game = new Session();
+            game.Do("click GemsButton", "wait 1", "click ShowBannerButton", "click HideBannerButton", "click InterstitialButton", "click InterstitialButton");
+            Assert.Contains("Ad: banner banner shown\nAd: banner banner hidden\nAd: interstitial interstitial shown\nAd: interstitial interstitial hidden", game.Output);
+        }
+
+        [Fact]
+        public void Job18_DailyFoodieShowsStarsFromHappinessAndAPopupOnNewStars()
+        {
+            using var game = new Session();
+            var screen = game.Do("click FoodieButton", "wait 1");
+            Assert.Contains("DailyFoodie/Panel/Row0/PointsLeft: 10 points left", screen);
+            Assert.Contains("DailyFoodie/Panel/Row0/Stars: 1 stars", screen);
+            Assert.Contains("DailyFoodie/Panel/Row1/Lock: Locked", screen);
+            Assert.DoesNotContain("FoodiePopup", screen);
+
+            ConsumablesGM.SetHappinessCount(0, 12);
+            screen = game.Do("wait 1");
+            Assert.Contains("DailyFoodie/Panel/Row0/Stars: 1.5 stars", screen);
+            Assert.Contains("DailyFoodie/Panel/Row0/PointsLeft: 3 points left", screen);
+            Assert.Contains("Game/FoodiePopup/Name: Burger Barn", screen);
+            Assert.Contains("Game/FoodiePopup/Stars: 1.5 stars", screen);
+            Assert.DoesNotContain("FoodiePopup", game.Do("click HideButton", "wait 1"));
+        }
+
+        [Fact]
+        public void Job19_EachRestaurantHasItsMusicAndTheStoresTheirsWithSounds()
+        {
+            using var game = new Session();
+            var screen = game.Do("click UpgradesButton", "wait 1");
+            Assert.Contains("(sound) Menu tune at volume 1.00", screen);
+            Assert.DoesNotContain("Burger Barn tune", screen);
+            screen = game.Do("click UpgradesCloseButton");
+            Assert.Contains("(sound) Click", screen);
+            screen = game.Do("wait 1");
+            Assert.Contains("(sound) Burger Barn tune at volume 1.00", screen);
+            Assert.DoesNotContain("Menu tune", screen);
+            ConsumablesGM.DollarsCount = 300;
+            screen = game.Do("click NextButton", "wait 1", "click UnlockForDollars", "wait 1");
+            Assert.Contains("(sound) Pizza Palace tune at volume 1.00", screen);
+            Assert.DoesNotContain("Burger Barn tune", screen);
+        }
+
+        [Fact]
+        public void Job20_ResetSaveWipesTheSavesAndReloadsTheGame()
+        {
+            using var game = new Session();
+            ConsumablesGM.DollarsCount = 300;
+            game.Do("click NextButton", "wait 1", "click UnlockForDollars", "wait 1", "click PrevButton", "wait 1");
+            var screen = game.Do("click ResetSaveButton", "wait 1");
+            Assert.Equal(0, game.Dollars);
+            Assert.Equal("Burger Barn", game.Text("HUD/RestaurantName"));
+            screen = game.Do("click NextButton", "wait 1");
+            Assert.Contains("Locked restaurant", screen);
+            Assert.DoesNotContain("1isEnabled", System.IO.File.ReadAllText(game.Prefs));
+        }
+
+        [Fact]
+        public void Job21_EachMenuToggleOpensItsBackgroundAndClosesTheOthers()
+        {
+            using var game = new Session();
+            Assert.Contains("Toggles/UpgradesBg: Upgrades background", game.Do("click ToggleUpgrades"));
+            var screen = game.Do("click ToggleManagers");
+            Assert.Contains("Toggles/ManagersBg: Managers background", screen);
+            Assert.DoesNotContain("UpgradesBg", screen);
+            Assert.DoesNotContain("Bg:", game.Do("click ToggleManagers"));
+        }
+        [Fact]
+        public void Job22_WebRequestHelpersDeliverTheResponseAndCancelOnDispose()
+        {
+            var delivered = new TestWebRequest();
+            WebResponse response = null;
+            bool completed = false;
+            delivered.GetResponseAsObservable().Subscribe(r => response = r, () => completed = true);
+            delivered.Answer();
+            Assert.Same(delivered.Response, response);
+            Assert.True(completed);
+            Assert.False(delivered.Aborted);
+
+            var cancelled = new TestWebRequest();
+            var subscription = cancelled.GetResponseAsObservable().Subscribe(r => response = null);
+            subscription.Dispose();
+            Assert.True(cancelled.Aborted);
+            cancelled.Answer();
+            Assert.NotNull(response);
         }
     }
 }

@@ -75,6 +75,10 @@ namespace Tests
             return new Session(Prefs, beforeStart);
         }
 
+        /// <summary>Saves the time the game was last shut, as DataGM stores it.</summary>
+        public static void SaveLogoutTime(DateTime time) =>
+            PlayerPrefs.SetString("LogoutDateTime", Convert.ToBase64String(BitConverter.GetBytes(time.ToBinary())));
+
         /// <summary>Runs frames until the condition holds, at most the given game time.</summary>
         public bool WaitFor(Func<bool> condition, float seconds)
         {
