@@ -20,8 +20,8 @@ namespace Tests
     {
         public readonly string Prefs;
         public Player Player;
-        private readonly StringWriter _output = new StringWriter();
-        private readonly TextWriter _console = Console.Out;
+        private readonly StringWriter _output = new StringWriter(), _errors = new StringWriter();
+        private readonly TextWriter _console = Console.Out, _errorConsole = Console.Error;
 
         public Session(string prefs = null, Action beforeStart = null)
         {
@@ -39,6 +39,7 @@ namespace Tests
             UnityEngine.Random.InitState(7);
             beforeStart?.Invoke();
             Console.SetOut(_output);
+            Console.SetError(_errors);
             Player = new Player();
             Player.Wait(0.5f);
         }
@@ -71,7 +72,7 @@ namespace Tests
         public Session Restart(Action beforeStart = null)
         {
             Do("quit");
-            Console.SetOut(_console);
+            Restore();
             return new Session(Prefs, beforeStart);
         }
 
@@ -90,11 +91,19 @@ namespace Tests
             return condition();
         }
 
-        public void Dispose()
+        /// <summary>Gives the console back; a script's exception written meanwhile fails the test.</summary>
+        private void Restore()
         {
             Console.SetOut(_console);
+            Console.SetError(_errorConsole);
+            Assert.True(_errors.ToString() == "", _errors.ToString());
+        }
+
+        public void Dispose()
+        {
             PlayerLoop.Reset();
             File.Delete(Prefs);
+            Restore();
         }
     }
 }

@@ -331,6 +331,9 @@ namespace Assets.Scripts
 
         private void CustomerServiceRepeatingAction()
         {
+            if (!Active)
+                return;
+
             // Define who to Feed
             var thiefBehaviour = TryToFindThiefBehaviour();
             if (thiefBehaviour != null)
