@@ -192,7 +192,7 @@ namespace Tests
             public Listener(Action<IStoreController> initialized) => _initialized = initialized;
             public void OnInitialized(IStoreController controller, IExtensionProvider extensions) => _initialized(controller);
             public void OnInitializeFailed(InitializationFailureReason error) { }
-            public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args) => PurchaseProcessingResult.Pending;
+            public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args) => PurchaseProcessingResult.Complete;
             public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason) { }
         }
     }

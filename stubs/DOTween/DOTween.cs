@@ -18,12 +18,7 @@ namespace DG.Tweening
     {
         Unset,
         Linear,
-        InSine,
-        OutSine,
-        InOutSine,
-        InQuad,
         OutQuad,
-        InOutQuad,
     }
 
     public abstract class Tween
@@ -77,16 +72,7 @@ namespace DG.Tweening
 
         private float Eased(float t)
         {
-            switch (EaseType)
-            {
-                case Ease.Linear: return t;
-                case Ease.InSine: return 1f - (float)Math.Cos(t * Math.PI / 2);
-                case Ease.OutSine: return (float)Math.Sin(t * Math.PI / 2);
-                case Ease.InOutSine: return -((float)Math.Cos(Math.PI * t) - 1f) / 2f;
-                case Ease.InQuad: return t * t;
-                case Ease.InOutQuad: return t < 0.5f ? 2f * t * t : 1f - (-2f * t + 2f) * (-2f * t + 2f) / 2f;
-                default: return 1f - (1f - t) * (1f - t);
-            }
+            return EaseType == Ease.Linear ? t : 1f - (1f - t) * (1f - t);
         }
 
         internal void Finish()

@@ -22,11 +22,9 @@ namespace GoogleMobileAds.Api
 
     public class Reward : EventArgs
     {
-        public string Type;
-        public double Amount;
     }
 
-    public enum AdPosition { Top, Bottom }
+    public enum AdPosition { Top }
 
     public class AdSize
     {
@@ -101,7 +99,7 @@ namespace GoogleMobileAds.Api
             if (_playingUntil >= 0f && Time.unscaledTime >= _playingUntil)
             {
                 _playingUntil = -1f;
-                OnAdRewarded?.Invoke(this, new Reward { Type = "reward", Amount = 1 });
+                OnAdRewarded?.Invoke(this, new Reward());
                 Console.WriteLine($"Ad: rewarded video {_unitId} hidden");
                 OnAdClosed?.Invoke(this, EventArgs.Empty);
             }

@@ -30,10 +30,8 @@ namespace UnityEngine
 
     public sealed class Animator : Behaviour
     {
-        public int LastTrigger { get; private set; }
-
         public static int StringToHash(string name) => name.GetHashCode(StringComparison.Ordinal);
-        public void SetTrigger(int id) => LastTrigger = id;
+        public void SetTrigger(int id) { }
     }
 
     public sealed class Canvas : Behaviour
@@ -61,7 +59,6 @@ namespace UnityEngine.Events
         private readonly List<UnityAction> _listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => _listeners.Add(call);
-        public void RemoveListener(UnityAction call) => _listeners.Remove(call);
 
         public void Invoke()
         {
