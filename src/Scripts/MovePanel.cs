@@ -31,7 +31,6 @@ namespace Scripts
         private void Move(Vector2 target, bool fast, Action onEnd)
         {
             var rectTransform = GetComponent<RectTransform>();
-            rectTransform.DOComplete();
 
             if (fast)
             {

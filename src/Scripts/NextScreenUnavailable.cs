@@ -13,7 +13,6 @@ namespace Scripts
 
         public void Launch()
         {
-            _notice.DOComplete();
             _notice.alpha = 1f;
             _notice.DOFade(0f, _duration);
         }
