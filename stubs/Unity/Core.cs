@@ -27,9 +27,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random _random = new System.Random(Seed());
-
-        private static int Seed() => int.TryParse(Environment.GetEnvironmentVariable("UNITY_RANDOM_SEED"), out var seed) ? seed : Environment.TickCount;
+        private static System.Random _random = new System.Random();
 
         public static void InitState(int seed) => _random = new System.Random(seed);
         public static float value => (float)_random.NextDouble();
