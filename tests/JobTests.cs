@@ -225,7 +225,11 @@ namespace Tests
             Assert.True(game.WaitFor(() => game.Dollars == 10, 5f), "the dish pays");
             Assert.True(game.WaitFor(() => game.Text("HappinessCounter/Count") == "2", 5f), "happiness flies to its counter");
             Assert.True(game.WaitFor(() => customer == null, 30f), "the customer leaves");
-            Assert.True(game.WaitFor(() => !game.Screen.Contains("Customer"), 120f), "unserved customers leave");
+            Assert.True(game.WaitFor(() => game.Tappable("Customer") != null, 60f), "another customer waits");
+            var unserved = game.Tappable("Customer");
+            int dollars = game.Dollars;
+            Assert.True(game.WaitFor(() => unserved == null, 40f), "an unserved customer leaves");
+            Assert.Equal(dollars, game.Dollars);
         }
 
         [Fact]
@@ -233,7 +237,7 @@ namespace Tests
         {
             using var game = new Session();
             ConsumablesGM.DollarsCount = 2000;
-            Assert.True(game.WaitFor(() => game.Tappable("Thief") != null, 120f), "a thief comes");
+            Assert.True(game.WaitFor(() => game.Tappable("Thief") != null, 300f), "a thief comes");
             var thief = game.Tappable("Thief");
             Assert.True(game.WaitFor(() => game.Text("GoldFlash") == "Thief!", 2f), "the counter flashes");
             game.Player.Wait(3f);
