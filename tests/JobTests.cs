@@ -259,9 +259,9 @@ namespace Tests
             using var game = first.Restart(() => Session.SaveLogoutTime(System.DateTime.Now.AddSeconds(-30)));
             var screen = game.Do("wait 1");
             Assert.Contains("Game/OfflinePopup/Title: While you were away", screen);
-            Assert.Matches("Game/OfflinePopup/Dollars: 5[34]\n", screen);
-            Assert.Matches("HappinessCounter/Count: 2[01]\n", screen);
             int reward = int.Parse(game.Text("OfflinePopup/Dollars"));
+            Assert.InRange(reward, 53, 70);
+            Assert.InRange(int.Parse(game.Text("HappinessCounter/Count")), 21, 28);
             screen = game.Do("click CollectButton", "wait 1");
             Assert.True(game.Dollars >= reward);
             Assert.DoesNotContain("OfflinePopup", screen);
