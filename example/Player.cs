@@ -62,7 +62,7 @@ namespace Example
             for (float t = 0f; t < seconds - 1e-4f; t += FrameSeconds) PlayerLoop.Step(FrameSeconds);
         }
 
-        /// <summary>The first visible object of that name or path: its interactable button, else its tap handler.</summary>
+        /// <summary>The first visible object of that name or path: its interactable button, else its tap handler. A handler's exception is logged, as the event system does.</summary>
         public void Click(string name)
         {
             var target = Visible().FirstOrDefault(o => o.name == name || Path(o) == name || Path(o).EndsWith("/" + name));
@@ -72,8 +72,15 @@ namespace Example
                 return;
             }
             var button = target.GetComponent<Button>();
-            if (button != null && Interactable(button)) button.onClick.Invoke();
-            else if (button == null) target.GetComponent<IPointerClickHandler>()?.OnPointerClick(new PointerEventData(null));
+            try
+            {
+                if (button != null && Interactable(button)) button.onClick.Invoke();
+                else if (button == null) target.GetComponent<IPointerClickHandler>()?.OnPointerClick(new PointerEventData(null));
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
         }
 
         /// <summary>A drag across the whole swipe area, right to left for "left".</summary>

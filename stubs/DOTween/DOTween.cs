@@ -1,6 +1,7 @@
 // Stand-in for DOTween: the tweens the game makes, moving their values over scaled time on the
 // stand-in player loop. Callbacks: OnStart on the first update, OnUpdate each update, OnComplete
-// at the end, then OnKill; a tween whose target has been destroyed is dropped.
+// at the end, then OnKill; a tween whose target has been destroyed is dropped, and safe mode turns
+// an exception in a callback into a warning.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -103,9 +104,11 @@ namespace DG.Tweening
             else Call(KillCallback);
         }
 
-        private static void Call(TweenCallback callback)
+        /// <summary>Safe mode: an exception in a callback is logged as a warning and the tween goes on.</summary>
+        internal static void Call(TweenCallback callback)
         {
-            if (callback != null) PlayerLoop.Guard(() => callback());
+            try { callback?.Invoke(); }
+            catch (Exception e) { Debug.LogWarning("An error inside a tween callback was taken care of: " + e.Message); }
         }
     }
 
@@ -130,7 +133,7 @@ namespace DG.Tweening
             if (!Started)
             {
                 Started = true;
-                if (StartCallback != null) PlayerLoop.Guard(() => StartCallback());
+                Call(StartCallback);
             }
             while (_index < _children.Count && !Killed)
             {

@@ -20,7 +20,7 @@ namespace UnityEngine
         /// <summary>A component's name is its object's.</summary>
         public string name
         {
-            get => this is Component c && c.gameObject != null ? c.gameObject.name : _name;
+            get => this is Component c && c.Owner != null ? c.Owner.name : _name;
             set
             {
                 if (this is Component c && c.gameObject != null) c.gameObject.name = value;
@@ -36,7 +36,13 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public override string ToString() => $"{name} ({GetType().FullName})";
+        public override string ToString() => Destroyed ? "null" : $"{name} ({GetType().FullName})";
+
+        /// <summary>Using a destroyed object's engine members throws, as in the engine.</summary>
+        internal void CheckAlive()
+        {
+            if (Destroyed) throw new MissingReferenceException($"The object of type '{GetType().Name}' has been destroyed but you are still trying to access it.");
+        }
 
         internal void MarkDestroyed()
         {
@@ -77,13 +83,22 @@ namespace UnityEngine
                 AddComponent(type);
         }
 
-        public Transform transform => (Transform)Components[0];
+        public Transform transform
+        {
+            get
+            {
+                CheckAlive();
+                return (Transform)Components[0];
+            }
+        }
+
         public GameObject gameObject => this;
         public bool activeSelf => ActiveSelfField;
         public bool activeInHierarchy => !Destroyed && ActiveSelfField && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
         {
+            CheckAlive();
             if (ActiveSelfField == value) return;
             bool before = activeInHierarchy;
             ActiveSelfField = value;
@@ -92,7 +107,7 @@ namespace UnityEngine
 
         internal Component AddComponentInternal(Component c)
         {
-            c.gameObject = this;
+            c.Owner = this;
             Components.Add(c);
             return c;
         }
@@ -113,7 +128,17 @@ namespace UnityEngine
 
     public class Component : Object
     {
-        public GameObject gameObject { get; internal set; }
+        internal GameObject Owner;
+
+        public GameObject gameObject
+        {
+            get
+            {
+                CheckAlive();
+                return Owner;
+            }
+        }
+
         public Transform transform => gameObject.transform;
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
@@ -202,7 +227,7 @@ namespace UnityEngine
         internal void Detach()
         {
             if (_parent != null) _parent.Children.Remove(this);
-            else PlayerLoop.Roots.Remove(gameObject);
+            else PlayerLoop.Roots.Remove(Owner);
         }
 
         public void SetSiblingIndex(int index)
@@ -235,6 +260,11 @@ namespace UnityEngine
         }
 
         public Rect rect => new Rect(-sizeDelta.x / 2, -sizeDelta.y / 2, sizeDelta.x, sizeDelta.y);
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 
     public class ScriptableObject : Object

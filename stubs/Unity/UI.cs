@@ -31,7 +31,7 @@ namespace UnityEngine
     public sealed class Animator : Behaviour
     {
         public static int StringToHash(string name) => name.GetHashCode(StringComparison.Ordinal);
-        public void SetTrigger(int id) { }
+        public void SetTrigger(int id) => CheckAlive();
     }
 
     public sealed class Canvas : Behaviour
