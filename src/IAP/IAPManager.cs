@@ -76,7 +76,7 @@ namespace IAP
             }
         }
 
-        private bool IsInitialized()
+        public bool IsInitialized()
         {
             return m_StoreController != null && m_StoreExtensionProvider != null;
         }

@@ -23,6 +23,8 @@ namespace Store
         {
             _iapManager = IAPManager.Instance;
             InitStore();
+            if (_iapManager.IsInitialized())
+                FillDataFromMetadata();
             
             IAPManager.InitializeComplete += IAPManager_InitializeComplete;
         }
