@@ -172,8 +172,10 @@ namespace Tests
             Assert.Equal(400, first.Dollars);
             Assert.DoesNotContain("ManagerRow(Clone)/Lock", screen);
             Assert.Contains("ManagerRow(Clone)/Stars: 1 stars", screen);
+            Assert.Contains("ManagerRow(Clone)/UpgradeCost: $ 150", screen);
+            Assert.Contains("ManagerRow(Clone)/AssignCost: $ 75", screen);
             screen = first.Do("click ManagerRow(Clone)/UpgradeButton", "wait 0.2");
-            Assert.Equal(300, first.Dollars);
+            Assert.Equal(250, first.Dollars);
             Assert.Contains("ManagerRow(Clone)/Stars: 2 stars", screen);
             Assert.Contains("ManagerRow(Clone)/UpgradeCost: $ 225", screen);
 
@@ -196,13 +198,13 @@ namespace Tests
 
             ConsumablesGM.DollarsCount = 99;
             screen = game.Do("wait 0.2", "click ManagerRow(Clone)/AssignButton", "wait 2");
-            Assert.Equal(49, game.Dollars);
+            Assert.Equal(24, game.Dollars);
             Assert.Contains("[Game/ManagerStore/Panel/Content/ManagerRow(Clone)/UnassignButton]", screen);
             Assert.Matches("ManagerRow\\(Clone\\)/TimeLeft: 00:01:0[0-9]", screen);
             Assert.Contains("Game/HUD/ManagerIcon/Portrait <Anna>", screen);
             Assert.Contains("[Game/ManagerStore/Panel/Content/ManagerRow(Clone)#2/AssignButton] \"Assign\" (disabled)", screen);
             Assert.True(game.WaitFor(() => game.Screen.Contains("ManagerIcon/Portrait/EyesClosed"), 5f), "the portrait blinks");
-            Assert.True(game.WaitFor(() => game.Dollars > 49, 60f), "the manager serves customers");
+            Assert.True(game.WaitFor(() => game.Dollars > 24, 60f), "the manager serves customers");
 
             screen = game.Do("click UnassignButton", "wait 0.2");
             Assert.DoesNotContain("ManagerIcon", screen);
@@ -235,32 +237,34 @@ namespace Tests
         [Fact]
         public void Job11_AThiefStealsUntilTappedAndGivesPartBack()
         {
-            using var game = new Session();
-            ConsumablesGM.DollarsCount = 2000;
+            using var game = new Session(thieves: true);
+            ConsumablesGM.DollarsCount = 90;
             Assert.True(game.WaitFor(() => game.Tappable("Thief") != null, 300f), "a thief comes");
             var thief = game.Tappable("Thief");
             Assert.True(game.WaitFor(() => game.Text("GoldFlash") == "Thief!", 2f), "the counter flashes");
             game.Player.Wait(3f);
-            Assert.Contains(Example.Player.Path(thief) + "/Dialog/Text:", game.Screen);
+            int stolen = int.Parse(game.Text(Example.Player.Path(thief) + "/Dialog/Text").Split(' ')[0]);
             int before = game.Dollars;
-            Assert.True(before < 2000);
+            Assert.Equal(90 - stolen, before);
+            Assert.InRange(stolen, 1, 36);
             var screen = game.Do("click " + Example.Player.Path(thief), "wait 0.1");
-            Assert.True(game.Dollars > before);
+            Assert.Equal(before + stolen / 2, game.Dollars);
             Assert.Contains("(sound) Thief caught", screen);
         }
         [Fact]
-        public void Job12_AManagerWorkingWhileTheGameWasShutEarnsAnOfflineReward()
+        public void Job12_ManagersWorkingWhileTheGameWasShutEarnAnOfflineRewardTogether()
         {
             using var first = new Session();
-            ConsumablesGM.DollarsCount = 150;
-            first.Do("click ManagersButton", "wait 1", "click ManagerRow(Clone)/Lock/UnlockButton", "wait 0.2", "click ManagerRow(Clone)/AssignButton", "wait 1");
-            Assert.Equal(0, first.Dollars);
+            ConsumablesGM.DollarsCount = 650;
+            first.Do("click ManagersButton", "wait 1", "click ManagerRow(Clone)/Lock/UnlockButton", "wait 0.2", "click ManagerRow(Clone)/AssignButton", "wait 1",
+                "click ManagersCloseButton", "wait 1", "click NextButton", "wait 1", "click UnlockForDollars", "wait 1",
+                "click ManagersButton", "wait 1", "click ManagerRow(Clone)#2/Lock/UnlockButton", "wait 0.2", "click ManagerRow(Clone)#2/AssignButton", "wait 1");
 
             using var game = first.Restart(() => Session.SaveLogoutTime(System.DateTime.Now.AddSeconds(-30)));
             var screen = game.Do("wait 1");
             Assert.Contains("Game/OfflinePopup/Title: While you were away", screen);
             int reward = int.Parse(game.Text("OfflinePopup/Dollars"));
-            Assert.InRange(reward, 53, 70);
+            Assert.InRange(reward, 155, 210);
             Assert.InRange(int.Parse(game.Text("HappinessCounter/Count")), 21, 28);
             screen = game.Do("click CollectButton", "wait 1");
             Assert.True(game.Dollars >= reward);

@@ -79,7 +79,7 @@ namespace Tests
         public void AManagerWhoseTimeRanOutWhileShutEarnsForTheTimeItHadLeft()
         {
             using var first = new Session();
-            ConsumablesGM.DollarsCount = 150;
+            ConsumablesGM.DollarsCount = 175;
             first.Do("click ManagersButton", "wait 1", "click ManagerRow(Clone)/Lock/UnlockButton", "wait 0.2", "click ManagerRow(Clone)/AssignButton", "wait 1");
             var assigned = DataGM.ManagerData.GetDateTime(AnnaKey + "Anna");
 
@@ -151,8 +151,9 @@ namespace Tests
             screen = session.Do("click ManagersButton", "wait 1");
             Assert.Contains("ManagerRow(Clone)/UpgradeCost: Free", screen);
             Assert.Contains("[Game/ManagerStore/Panel/Content/ManagerRow(Clone)/UpgradeButton] \"Watch Ads\"", screen);
-            session.Player.Wait(60f);
-            Assert.Contains("ManagerRow(Clone)/UpgradeCost: $ 150", session.Screen);
+            screen = session.Do("click ManagerRow(Clone)/UpgradeButton", "wait 4");
+            Assert.Contains("ManagerRow(Clone)/Stars: 2 stars", screen);
+            Assert.Contains("ManagerRow(Clone)/UpgradeCost: $ 225", screen);
         }
 
         [Fact]

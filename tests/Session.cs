@@ -4,8 +4,10 @@ using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using Assets.Scripts;
+using Assets.Scripts.NPC;
 using Example;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -23,7 +25,7 @@ namespace Tests
         private readonly StringWriter _output = new StringWriter(), _errors = new StringWriter();
         private readonly TextWriter _console = Console.Out, _errorConsole = Console.Error;
 
-        public Session(string prefs = null, Action beforeStart = null)
+        public Session(string prefs = null, Action beforeStart = null, bool thieves = false)
         {
             Prefs = prefs ?? Path.Combine(Path.GetTempPath(), $"tycoon-{Guid.NewGuid():N}.json");
             Environment.SetEnvironmentVariable("UNITY_PLAYERPREFS_FILE", Prefs);
@@ -37,11 +39,24 @@ namespace Tests
                 else if (type.IsValueType || type.IsInterface || typeof(Delegate).IsAssignableFrom(type) || typeof(UnityEngine.Object).IsAssignableFrom(type)) field.SetValue(null, null);
             }
             UnityEngine.Random.InitState(7);
+            SceneManager.sceneLoaded -= KeepThievesOut;
+            if (!thieves) SceneManager.sceneLoaded += KeepThievesOut;
             beforeStart?.Invoke();
             Console.SetOut(_output);
             Console.SetError(_errors);
             Player = new Player();
             Player.Wait(0.5f);
+        }
+
+        /// <summary>Thieves take a share of any sum, so in the tests whose jobs they are not part of none comes
+        /// after a scene's load, and one that came in its OnEnable steals nothing.</summary>
+        private static void KeepThievesOut(Scene scene, LoadSceneMode mode)
+        {
+            var roots = PlayerLoop.RootObjects.ToList();
+            foreach (var fabric in roots.SelectMany(r => r.transform.GetComponentsInChildren<NPCFabric>(true)))
+                SceneKit.Set(fabric, "_thiefSpawnChance", 0f);
+            foreach (var thief in roots.SelectMany(r => r.transform.GetComponentsInChildren<NPC.ThiefBehaviour>(true)))
+                SceneKit.Set(thief, "_moneyToSteal", 0);
         }
 
         /// <summary>Runs the player's commands, then returns the screen.</summary>

@@ -84,7 +84,7 @@ namespace NPC
 
                     if (_thiefСaught)
                     {
-                        ConsumablesGM.DollarsCount += (stolenMoneyCount / 100) * _refundMoneyPercent;
+                        ConsumablesGM.DollarsCount += stolenMoneyCount * _refundMoneyPercent / 100;
                     }
 
                     if (GlobalGameManager.Instance.CurrentRestaurant.ThiefPresent == true)
@@ -157,7 +157,7 @@ namespace NPC
         internal void Initialize(RestaurantGM localgm)
         {
             _initialized = true;
-            _moneyToSteal = (int)(ConsumablesGM.DollarsCount / 100 * Random.Range(_moneyStealPercentLimit.x, _moneyStealPercentLimit.y));
+            _moneyToSteal = (int)(ConsumablesGM.DollarsCount * Random.Range(_moneyStealPercentLimit.x, _moneyStealPercentLimit.y) / 100);
             LocalGm = localgm;
             LocalGm.ThiefPresent = true;
             _stealedMoneyParentGameObject.SetActive(false);

@@ -41,7 +41,7 @@ namespace OfflineReward
 
         public void Init(double reward)
         {
-            _reward = reward;
+            _reward += reward;
             _softCurrencyText.text = ConsumablesGM.ReturnSoftCurrencyString((int)_reward);
             Show();
         }

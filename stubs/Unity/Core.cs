@@ -167,10 +167,18 @@ namespace UnityEngine.SceneManagement
         public string name { get; internal set; }
     }
 
+    public enum LoadSceneMode
+    {
+        Single,
+    }
+
     public static class SceneManager
     {
         private static readonly Dictionary<string, Action> Builders = new Dictionary<string, Action>();
         private static string _active = "";
+
+        /// <summary>Raised once a scene is built: after its objects' Awake and OnEnable, before their Start.</summary>
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
 
         /// <summary>For the host: the code that builds a scene, as the scene file would.</summary>
         public static void RegisterScene(string name, Action build) => Builders[name] = build;
@@ -191,6 +199,7 @@ namespace UnityEngine.SceneManagement
                     if (!root.KeepOnLoad) PlayerLoop.DestroyNow(root);
                 _active = sceneName;
                 build();
+                sceneLoaded?.Invoke(GetActiveScene(), LoadSceneMode.Single);
                 operation.isDone = true;
             };
             return operation;

@@ -389,7 +389,7 @@ namespace Assets.Scripts
             {
                 isInteractable = false;
             }
-            else if (ConsumablesGM.DollarsCount < _upgradeCost)
+            else if (ConsumablesGM.DollarsCount < _upgradeCost && !_upgradeForAds)
             {
                 isInteractable = false;
             }
@@ -443,6 +443,7 @@ namespace Assets.Scripts
                 Level += _levelUpgradeValue;
                 AudioPlayer.Instance.PlaySFXUpgrade();
                 SetLevelData();
+                UpdateUpgradeCost();
             }
             _managerStoreItem._lockGameObject.SetActive(false);
         }
