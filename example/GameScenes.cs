@@ -228,7 +228,7 @@ namespace Example
             var audioObject = new GameObject("AudioPlayer");
             audioObject.transform.SetParent(services.transform);
             var audio = Add<AudioPlayer>(audioObject, "fadeDuration", 0.5f, "minValueVolume", 0f, "maxValueVolume", 1f, "musicPrefab", _music,
-                "bgSoundListForRestaurantAC", new List<AudioPlayer.SoundParameters> { Tune("Burger Barn tune"), Tune("Pizza Palace tune") },
+                "bgSoundListForRestaurantAC", new List<AudioPlayer.SoundParameters> { Tune("Burger Barn tune"), Tune("Pizza Palace tune"), Tune("Taco Town tune") },
                 "bgSoundForMenuAC", Tune("Menu tune"), "sfxSoundCurrency", Sfx("Coins"), "sfxSoundCatchThief", Sfx("Thief caught"),
                 "sfxSoundTapCustomer", Sfx("Served"), "sfxSoundButtons", Sfx("Click"), "sfxSoundUpgrade", Sfx("Upgrade"));
             var adSettings = new AdsSettings { AppId = "app", BannerId = "banner", InterstitialId = "interstitial", RewardVideoId = "rewarded" };
@@ -245,11 +245,12 @@ namespace Example
             var ggm = manager.AddComponent<GlobalGameManager>();
             void Click() => AudioPlayer.Instance.PlaySFXButtons();
 
-            // Restaurants, each with its chef, two dishes and its customers' floor.
+            // Restaurants, each with its chef, two dishes and its customers' floor; each unlocks next to a purchased one.
             var restaurants = new[]
             {
                 BuildRestaurant(game, ggm, 0, "Burger Barn", true, 0, 0, new[] { ("Burger", "burger", 10f), ("Fries", "fries", 15f) }),
                 BuildRestaurant(game, ggm, 1, "Pizza Palace", false, 300, 10, new[] { ("Pizza", "pizza", 20f), ("Pasta", "pasta", 30f) }),
+                BuildRestaurant(game, ggm, 2, "Taco Town", false, 1000, 30, new[] { ("Taco", "taco", 30f), ("Nachos", "nachos", 45f) }),
             };
             var allItems = new List<ItemManager>();
             foreach (var r in restaurants) allItems.AddRange(r.Items);

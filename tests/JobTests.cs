@@ -39,15 +39,17 @@ namespace Tests
             Assert.Equal("Pizza Palace", game.Text("HUD/RestaurantName"));
             Assert.DoesNotContain("RestaurantNameBg", screen);
             Assert.Contains("Game/Restaurant2/Lock/Text: Locked restaurant", screen);
-            Assert.DoesNotContain("NextButton", screen);
             Assert.Contains("[Game/HUD/PrevButton]", screen);
             Assert.DoesNotContain("Burger Barn tune", screen);
 
+            screen = game.Do("swipe left", "wait 1");
+            Assert.Equal("Taco Town", game.Text("HUD/RestaurantName"));
+            Assert.DoesNotContain("NextButton", screen);
             screen = game.Do("swipe left");
             Assert.Contains("RightNotice/Text: No restaurant to the right", screen);
-            Assert.Equal("Pizza Palace", game.Text("HUD/RestaurantName"));
+            Assert.Equal("Taco Town", game.Text("HUD/RestaurantName"));
 
-            screen = game.Do("swipe right", "wait 1");
+            screen = game.Do("click PrevButton", "wait 1", "swipe right", "wait 1");
             Assert.Equal("Burger Barn", game.Text("HUD/RestaurantName"));
             Assert.Contains("Game/HUD/RestaurantNameBg <Name banner>", screen);
             Assert.Contains("(sound) Burger Barn tune at volume 1.00", screen);
@@ -64,18 +66,29 @@ namespace Tests
             first.Do("click UnlockForDollars");
             Assert.Contains("Locked restaurant", first.Screen);
 
-            ConsumablesGM.DollarsCount = 350;
+            ConsumablesGM.DollarsCount = 1350;
+            ConsumablesGM.GemsCount = 9;
             var screen = first.Do("wait 1");
             Assert.Contains("[Game/Restaurant2/Lock/UnlockForDollars] \"300\"\n", screen);
             Assert.Contains("[Game/Restaurant2/Lock/UnlockForGems] \"10\" (disabled)", screen);
-            screen = first.Do("click UnlockForDollars", "wait 1");
+            ConsumablesGM.GemsCount = 30;
+            screen = first.Do("click NextButton", "wait 1", "click UnlockForDollars", "click UnlockForGems", "wait 1");
+            Assert.Contains("Game/Restaurant3/Lock/Text: Locked restaurant", screen);
+            Assert.Equal(1350, first.Dollars);
+            Assert.Equal(30, first.Gems);
+
+            screen = first.Do("click PrevButton", "wait 1", "click UnlockForDollars", "wait 1");
             Assert.DoesNotContain("Locked restaurant", screen);
-            Assert.Equal(50, first.Dollars);
+            Assert.Equal(1050, first.Dollars);
             Assert.Contains("(sound) Pizza Palace tune", screen);
             Assert.True(first.WaitFor(() => first.Screen.Contains("Restaurant2/Floor/Road"), 30f), "customers come");
+            screen = first.Do("click NextButton", "wait 1", "click UnlockForDollars", "wait 1");
+            Assert.DoesNotContain("Locked restaurant", screen);
+            Assert.Equal(50, first.Dollars);
 
             using var game = first.Restart();
-            screen = game.Do("click NextButton", "wait 1");
+            screen = game.Do("click NextButton", "wait 1", "click NextButton", "wait 1");
+            Assert.Equal("Taco Town", game.Text("HUD/RestaurantName"));
             Assert.DoesNotContain("Locked restaurant", screen);
             Assert.Equal(50, game.Dollars);
         }
