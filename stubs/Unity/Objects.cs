@@ -36,7 +36,7 @@ namespace UnityEngine
 
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public override string ToString() => Destroyed ? "null" : $"{name} ({GetType().FullName})";
+        public override string ToString() => $"{name} ({GetType().FullName})";
 
         /// <summary>Using a destroyed object's engine members throws, as in the engine.</summary>
         internal void CheckAlive()
