@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Net;
 using UniRx;
+using Assets.BusinessTycoon.Scripts;
 using Assets.Scripts;
 using UnityEngine;
 using Xunit;
@@ -140,6 +141,10 @@ namespace Tests
             screen = first.Do("wait 0.2");
             Assert.Contains("UpgradeRow(Clone)#2/Stars: 5 stars", screen);
             Assert.DoesNotContain("UpgradeRow(Clone)#2/Cost", screen);
+            var burger = PlayerLoop.RootObjects.SelectMany(r => r.transform.GetComponentsInChildren<ItemManager>(true)).First(i => i.StringId == "burger");
+            burger.gameObject.SetActive(false);
+            burger.gameObject.SetActive(true);
+            Assert.Equal(30f, burger.CurrentTickValue);
 
             using var game = first.Restart();
             Assert.Contains("UpgradeRow(Clone)#2/Stars: 5 stars", game.Do("click UpgradesButton", "wait 1"));
@@ -222,6 +227,14 @@ namespace Tests
             screen = game.Do("click UnassignButton", "wait 0.2");
             Assert.DoesNotContain("ManagerIcon", screen);
             Assert.Contains("ManagerRow(Clone)/TimeLeft: 00:00:00", screen);
+            Assert.DoesNotContain("Warning:", game.Output);
+
+            ConsumablesGM.DollarsCount = 1000;
+            game.Do("wait 0.2", "click ManagerRow(Clone)/AssignButton", "wait 0.2", "click ManagersCloseButton", "wait 1", "click NextButton", "wait 1", "click UnlockForDollars", "wait 1",
+                "click ManagersButton", "wait 1", "click ManagerRow(Clone)#2/Lock/UnlockButton", "wait 0.2", "click ManagerRow(Clone)#2/AssignButton", "wait 1",
+                "click ManagersCloseButton", "wait 1", "click PrevButton", "wait 1", "click NextButton", "wait 1");
+            Assert.Contains("Game/HUD/ManagerIcon/Portrait <Boris>", game.Screen);
+            Assert.Equal(1, Session.Running("EyeAnimation"));
         }
 
         [Fact]
@@ -254,6 +267,8 @@ namespace Tests
             ConsumablesGM.DollarsCount = 90;
             Assert.True(game.WaitFor(() => game.Tappable("Thief") != null, 300f), "a thief comes");
             var thief = game.Tappable("Thief");
+            float depth = ((RectTransform)thief.transform).anchoredPosition.y;
+            Assert.True(depth != 0f && Math.Abs(depth) < 50f, "the thief walks at a random depth on its road");
             Assert.True(game.WaitFor(() => game.Text("GoldFlash") == "Thief!", 2f), "the counter flashes");
             game.Player.Wait(3f);
             int stolen = int.Parse(game.Text(Example.Player.Path(thief) + "/Dialog/Text").Split(' ')[0]);
@@ -352,10 +367,10 @@ namespace Tests
             Assert.True(offer.Success, "one upgrade is offered for a video");
             var row = offer.Groups[1].Value;
             Assert.Matches(System.Text.RegularExpressions.Regex.Escape(row) + "/UpgradeButton\\] \"Watch Ads\" \\(x1\\.", game.Do("wait 0.1"));
-            var stars = game.Text(row + "/Stars");
-            screen = game.Do("click " + row + "/UpgradeButton", "wait 4");
+            var stars = int.Parse(game.Text(row + "/Stars").Split(' ')[0]);
+            screen = game.Do("click " + row + "/UpgradeButton", "click " + row + "/UpgradeButton", "wait 4");
             Assert.Contains("Ad: rewarded video rewarded shown", game.Output);
-            Assert.NotEqual(stars, game.Text(row + "/Stars"));
+            Assert.Equal($"{stars + 1} stars", game.Text(row + "/Stars"));
             Assert.DoesNotContain("Cost: Free", screen);
             Assert.Equal(0, game.Gems);
 

@@ -89,8 +89,8 @@ namespace Tests
                 DataGM.ManagerData.SetDateTime(AnnaKey + "time", DateTime.Now.AddSeconds(-1));
             });
             var screen = game.Do("wait 1");
-            Assert.Contains("Game/OfflinePopup/Dollars: 71\n", screen);
-            Assert.Equal("28", game.Text("HappinessCounter/Count"));
+            Assert.Contains("Game/OfflinePopup/Dollars: 89\n", screen);
+            Assert.Equal("35", game.Text("HappinessCounter/Count"));
             Assert.DoesNotContain("ManagerIcon", screen);
         }
 
@@ -151,7 +151,7 @@ namespace Tests
             screen = session.Do("click ManagersButton", "wait 1");
             Assert.Contains("ManagerRow(Clone)/UpgradeCost: Free", screen);
             Assert.Contains("[Game/ManagerStore/Panel/Content/ManagerRow(Clone)/UpgradeButton] \"Watch Ads\"", screen);
-            screen = session.Do("click ManagerRow(Clone)/UpgradeButton", "wait 4");
+            screen = session.Do("click ManagerRow(Clone)/UpgradeButton", "click ManagerRow(Clone)/UpgradeButton", "wait 4");
             Assert.Contains("ManagerRow(Clone)/Stars: 2 stars", screen);
             Assert.Contains("ManagerRow(Clone)/UpgradeCost: $ 225", screen);
         }

@@ -95,6 +95,11 @@ namespace Tests
         public static void SaveLogoutTime(DateTime time) =>
             PlayerPrefs.SetString("LogoutDateTime", Convert.ToBase64String(BitConverter.GetBytes(time.ToBinary())));
 
+        /// <summary>How many coroutines run the named method now, as the stand-in player loop holds them.</summary>
+        public static int Running(string method) =>
+            ((System.Collections.Generic.List<Coroutine>)typeof(PlayerLoop).GetField("Coroutines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null))
+            .Count(c => !c.Done && c.Stack.Last().GetType().Name.StartsWith("<" + method + ">"));
+
         /// <summary>Runs frames until the condition holds, at most the given game time.</summary>
         public bool WaitFor(Func<bool> condition, float seconds)
         {

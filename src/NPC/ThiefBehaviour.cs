@@ -67,7 +67,7 @@ namespace NPC
                     {
                         Enabled = false;
                         _localtweener.Kill();
-                        
+                        return;
                     }
                     GlobalGameManager.Instance.IsSomeThiefStolenMoneyNow = true;
                     _dialogWindowTextMeshProUgui.text = $"{originalValue - _moneyToSteal} $" + '\n' + "STOLEN ";

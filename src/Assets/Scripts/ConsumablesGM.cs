@@ -112,6 +112,7 @@ namespace Assets.Scripts
             if (_instance != null)
             {
                 Destroy(gameObject);
+                return;
             }
             
             _instance    = this;

@@ -574,13 +574,20 @@ namespace Assets.Scripts
             }
         }
 
+        private readonly List<Coroutine> _portraitCoroutines = new List<Coroutine>();
+
         /// <summary>
         /// Copies the manager's sprites onto the shared avatar images, then starts all four
-        /// portrait coroutines. Each call starts a new set. The loops end only once _managerIconBG
-        /// is inactive.
+        /// portrait coroutines. Each call stops the previous set, completing its shakes, and starts
+        /// a new one. Otherwise the loops end once _managerIconBG is inactive.
         /// </summary>
         private void SetEmotionToManagerPortrait(ManagerStore managerStore)
         {
+            _portraitCoroutines.ForEach(StopCoroutine);
+            _portraitCoroutines.Clear();
+            ManagerAnimationSettings_.Avatar_.Brows.transform.DOComplete();
+            ManagerAnimationSettings_.Avatar_.Moustache.transform.DOComplete();
+
             var managerAnimations = managerStore.ManagerBehavioursList.GetComponent<ManagerAnimations>();
 
             ManagerAnimationSettings_.Avatar_.MainImage.sprite = managerStore.ManagerBehavioursList._managerSprite;
@@ -604,16 +611,16 @@ namespace Assets.Scripts
             switch (animatinonType)
             {
                 case AnimatinonType.Eye:
-                    StartCoroutine(EyeAnimation());
+                    _portraitCoroutines.Add(StartCoroutine(EyeAnimation()));
                     break;
                 case AnimatinonType.Mouth:
-                    StartCoroutine(MouthAnimation());
+                    _portraitCoroutines.Add(StartCoroutine(MouthAnimation()));
                     break;
                 case AnimatinonType.Brows:
-                    StartCoroutine(BrowsAnimation());
+                    _portraitCoroutines.Add(StartCoroutine(BrowsAnimation()));
                     break;
                 case AnimatinonType.Moustache:
-                    StartCoroutine(MoustacheAnimation());
+                    _portraitCoroutines.Add(StartCoroutine(MoustacheAnimation()));
                     break;
             }
         }

@@ -236,6 +236,8 @@ namespace Assets.Scripts
 
             if (_upgradeForAds)
             {
+                if (!AdMobManager.Instance.IsRewardVideoAvailable)
+                    return;
                 AdMobManager.Instance.ShowRewardVideo(false);
                 StartCoroutine(RewardChecker());
                 return;
@@ -515,7 +517,7 @@ namespace Assets.Scripts
 
                 var now = DateTime.Now;
                 var managerTime = DataGM.ManagerData.GetDateTime(_saveKey + _managerID);
-                var cashedSavedTimeoutSeconds = _assignTimeoutSeconds;
+                var cashedSavedTimeoutSeconds = _assignTimeoutSeconds + (int)(_assignSecondsIncreaseByLevel * Level);
 
                 if (managerTime.AddSeconds(cashedSavedTimeoutSeconds) > DataGM.LogoutDateTime.GetDateTime())
                 {

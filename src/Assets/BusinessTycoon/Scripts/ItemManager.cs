@@ -199,6 +199,8 @@ namespace Assets.BusinessTycoon.Scripts
             }
             if (_upgradeForAds)
             {
+                if (!AdMobManager.Instance.IsRewardVideoAvailable)
+                    return;
                 AdMobManager.Instance.ShowRewardVideo(false);
                 StartCoroutine(RewardChecker());
                 return;
@@ -351,7 +353,8 @@ namespace Assets.BusinessTycoon.Scripts
         private void OnEnable()
         {
             LoadSaveData();
-            _baseTick = _tickValue;
+            if (_baseTick == 0)
+                _baseTick = _tickValue;
             UpdateTickValue();
         }
 

@@ -117,6 +117,7 @@ namespace Assets.Scripts.NPC
 
                     float height = _spawnTarget.rect.xMin - instantiatedGoRectTransform.rect.width / 2;
                     float depth = Random.Range(parentRect.rect.yMin, parentRect.rect.yMax);
+                    instantiatedGoRectTransform.anchoredPosition = new Vector2(height, depth);
 
                     ThiefBehaviour thiefBehaviour = instantiatedGoRectTransform.GetComponent<ThiefBehaviour>();
 
