@@ -27,8 +27,8 @@ namespace UI
 
         void Start()
         {
-            // As first sibling it is drawn before the other UI siblings.
-            transform.SetAsFirstSibling();
+            // As last sibling it is drawn after, and so over, the other UI siblings.
+            transform.SetAsLastSibling();
             splashScreen = GetComponent<Image>();
             // Halved once so fade-in plus fade-out together take the configured duration. For
             // example, 2 seconds gives 1 second for each fade.

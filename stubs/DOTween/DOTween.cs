@@ -28,7 +28,7 @@ namespace DG.Tweening
         internal TweenCallback StartCallback, UpdateCallback, CompleteCallback, KillCallback;
         internal Ease EaseType = Ease.OutQuad;
         internal float Duration, Elapsed;
-        internal bool SpeedBased, Started, Killed, Nested;
+        internal bool SpeedBased, Started, Killed, Nested, Completed;
 
         /// <summary>Reads the start value; a speed-based tween turns its speed into a duration here.</summary>
         internal virtual void Startup() { }
@@ -86,7 +86,7 @@ namespace DG.Tweening
                 Call(StartCallback);
             }
             Apply(1f);
-            Killed = true;
+            Killed = Completed = true;
             Call(CompleteCallback);
             Call(KillCallback);
         }
@@ -103,6 +103,8 @@ namespace DG.Tweening
             if (_inUpdate) _killPending = true;
             else Call(KillCallback);
         }
+
+        public bool IsComplete() => Completed;
 
         /// <summary>Safe mode: an exception in a callback is logged as a warning and the tween goes on.</summary>
         internal static void Call(TweenCallback callback)

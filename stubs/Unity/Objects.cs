@@ -238,7 +238,7 @@ namespace UnityEngine
             siblings.Insert(Math.Min(index, siblings.Count), this);
         }
 
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
+        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
     }
 
     public sealed class RectTransform : Transform

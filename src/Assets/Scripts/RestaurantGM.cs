@@ -261,7 +261,7 @@ namespace Assets.Scripts
         internal string GetRandomItemStringId()
         {
             var filteredList = _itemManagers.FindAll(obj => obj.Level > 0);
-            return filteredList.Count == 0 ? null : filteredList[new Random().Next(0, filteredList.Count)].StringId;
+            return filteredList.Count == 0 ? null : filteredList[UnityEngine.Random.Range(0, filteredList.Count)].StringId;
         }
 
         private void OnDestroy()

@@ -58,7 +58,7 @@ namespace Assets.Scripts.NPC
 
         private int hardCurrencyAmount
         {
-            get { return (int)Random.Range(_hardCurrencyAmountCanGive.x, _hardCurrencyAmountCanGive.y); }
+            get { return Random.Range((int)_hardCurrencyAmountCanGive.x, (int)_hardCurrencyAmountCanGive.y + 1); }
         }
 
         private double _softCurrency;
@@ -175,7 +175,7 @@ namespace Assets.Scripts.NPC
                     _selfImage.raycastTarget = false;
                     _dialogWindowGameObject.SetActive(false);
                     _happinessParentGameObject.SetActive(false);
-                    if (RestaurantId == GlobalGameManager.Instance.CurrentSubSceneIndex)
+                    if (RestaurantId == GlobalGameManager.Instance.CurrentSubSceneIndex && !_localtweener.IsComplete())
                         Audio.AudioPlayer.Instance.PlaySFXTapCustomer();
                 }).OnComplete(onComplete.Invoke);
         }
