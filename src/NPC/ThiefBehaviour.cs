@@ -32,7 +32,7 @@ namespace NPC
         GameObject _dialogWindowGameObject;
         [SerializeField]
         TextMeshProUGUI _dialogWindowTextMeshProUgui;
-        bool _thiefСaught;
+        bool _thiefCaught;
         int _moneyToSteal;
         Tweener _localtweener;
         protected override void SetGameObjectAnchorPos()
@@ -82,7 +82,7 @@ namespace NPC
                     _stealedMoneyParentGameObject.SetActive(false);
                     GlobalGameManager.Instance.IsSomeThiefStolenMoneyNow = false;
 
-                    if (_thiefСaught)
+                    if (_thiefCaught)
                     {
                         ConsumablesGM.DollarsCount += stolenMoneyCount * _refundMoneyPercent / 100;
                     }
@@ -119,7 +119,7 @@ namespace NPC
         internal void Eating()
         {
             if (!Enabled) return;
-            _thiefСaught = true;
+            _thiefCaught = true;
             Enabled = false;
             PathTweener.Kill();
         }
