@@ -26,9 +26,9 @@ public class StarManager : MonoBehaviour
             }
             // Each star gets the value minus its index. For example, 2.5 across five stars gives
             // 2.5, 1.5, 0.5, -0.5 and -1.5: two full, one half, two empty.
-            for (float i = 0; i < _starControllers.Count; ++i)
+            for (int i = 0; i < _starControllers.Count; ++i)
             {
-                var star = _starControllers[(int)i];
+                var star = _starControllers[i];
 
                 if (!_hideNotActiveStars)
                 {

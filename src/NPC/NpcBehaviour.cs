@@ -114,7 +114,7 @@ namespace NPC
         {
             IsMoving = true;
             
-            anim.SetTrigger(this.walkHash);
+            anim.SetTrigger(walkHash);
             FlipCharacter(destination);
 
             PathTweener = NpcTransform

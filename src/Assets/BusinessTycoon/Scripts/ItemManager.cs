@@ -147,7 +147,7 @@ namespace Assets.BusinessTycoon.Scripts
                 return;
             }
 
-            _cost = (int)(_baseCost * Mathf.Pow(_costMultiplier, Level / 1));
+            _cost = (int)(_baseCost * Mathf.Pow(_costMultiplier, Level));
 
             if (_upgradeForAds)
             {

@@ -44,11 +44,11 @@ namespace Assets.Scripts.NPC
         [SerializeField] private Image foodIcon;
         [SerializeField] private Image foodFieldImage;
 
-        internal Int32 RestaurantId;
+        internal int RestaurantId;
 
-        private String _wantedItemStringId;
-        internal Boolean HappinessTweenerLaunched;
-        private DG.Tweening.Tweener _localtweener;
+        private string _wantedItemStringId;
+        internal bool HappinessTweenerLaunched;
+        private Tweener _localtweener;
 
         [SerializeField] private Sprite _hardCurrencySprite;
         private bool _withHardCurrency;
@@ -76,7 +76,7 @@ namespace Assets.Scripts.NPC
         protected override void SetGameObjectAnchorPos()
         {
             var xpos = GetXPositionOutsideOfParent();
-            NpcTransform.anchoredPosition = (Vector2)new Vector3(xpos, NpcTransform.anchoredPosition.y);
+            NpcTransform.anchoredPosition = new Vector2(xpos, NpcTransform.anchoredPosition.y);
         }
 
         #endregion
@@ -193,7 +193,7 @@ namespace Assets.Scripts.NPC
                     if (!HappinessTweenerLaunched)
                     {
                         _wantedItemStringId = LocalGm.GetRandomItemStringId();
-                        if (String.IsNullOrEmpty(_wantedItemStringId))
+                        if (string.IsNullOrEmpty(_wantedItemStringId))
                         {
                             MoveTo(_behaviourPath.Last(), () => { Enabled = false; });
                             break;
