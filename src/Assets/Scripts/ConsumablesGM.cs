@@ -56,10 +56,7 @@ namespace Assets.Scripts
 
         internal static string ReturnSoftCurrencyString(int value)
         {
-            string result = value.ToString();
-            
-            
-            return result;
+            return value.ToString();
         }
 
         internal static void UpdateHappinessVisuals()

@@ -117,8 +117,7 @@ namespace Assets.Scripts
                 BuildingsEnum result = (BuildingsEnum)(-1);
                 if (UnityEngine.PlayerPrefs.HasKey(key))
                 {
-                    int eum = DataGM.GetInt(key);
-                    result = (BuildingsEnum)eum;
+                    result = (BuildingsEnum)DataGM.GetInt(key);
                 }
                 return result;
             }

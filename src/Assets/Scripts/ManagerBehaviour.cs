@@ -293,8 +293,7 @@ namespace Assets.Scripts
                 if (addedThiefClass == null)
                     return null;
 
-                var thiefBehaviour = addedThiefClass.SelfBehaviour;
-                return thiefBehaviour;
+                return addedThiefClass.SelfBehaviour;
             }
             else
             {

@@ -270,11 +270,7 @@ namespace Assets.Scripts.NPC
 
         private float CalcStarCount()
         {
-            float loacalStarScore = 0;
-
-            loacalStarScore += LocalGm.GetItemEatLevelByStringId(_wantedItemStringId);
-
-            return loacalStarScore;
+            return LocalGm.GetItemEatLevelByStringId(_wantedItemStringId);
         }
 
         private IEnumerator FadeImage(bool fadeIn, float duration, RectTransform rt)
@@ -349,7 +345,7 @@ namespace Assets.Scripts.NPC
 
             var duration = distance / kosfOfSpeed;
 
-            var tween = rt.DOMove(GlobalGameManager.Instance.HappinessImage.position, duration, false)
+            rt.DOMove(GlobalGameManager.Instance.HappinessImage.position, duration, false)
                 .SetEase(GlobalGameManager.Instance.HappinessAnimationSettings_.AnimationCurve)
                 .OnStart(() =>
                 {
@@ -416,7 +412,7 @@ namespace Assets.Scripts.NPC
 
             if (softCurrency)
             {
-                var tween = rt.DOMove(GlobalGameManager.Instance.SoftCurrencyImage.position, duration, false)
+                rt.DOMove(GlobalGameManager.Instance.SoftCurrencyImage.position, duration, false)
                     .SetEase(GlobalGameManager.Instance.HappinessAnimationSettings_.AnimationCurve)
                     .OnStart(() =>
                     {
@@ -445,7 +441,7 @@ namespace Assets.Scripts.NPC
             }
             else
             {
-                var tween = rt.DOMove(GlobalGameManager.Instance.HardCurrencyImage.position, duration, false)
+                rt.DOMove(GlobalGameManager.Instance.HardCurrencyImage.position, duration, false)
                     .SetEase(GlobalGameManager.Instance.HappinessAnimationSettings_.AnimationCurve)
                     .OnStart(() =>
                     {

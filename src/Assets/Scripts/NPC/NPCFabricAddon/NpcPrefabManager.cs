@@ -20,8 +20,7 @@ namespace Assets.Scripts.NPC.NPCFabricAddon
         {
             get
             {
-                GameObject customer = GetListItemWithCumulativeRandom(_customersPrefabArray);
-                return customer;
+                return GetListItemWithCumulativeRandom(_customersPrefabArray);
             }
         }
         
@@ -30,8 +29,7 @@ namespace Assets.Scripts.NPC.NPCFabricAddon
         {
             get
             {
-                GameObject thief = GetListItemWithCumulativeRandom(_thievesPrefabArray);
-                return thief;
+                return GetListItemWithCumulativeRandom(_thievesPrefabArray);
             }
         }
         
@@ -40,18 +38,18 @@ namespace Assets.Scripts.NPC.NPCFabricAddon
         {
             float rng = UnityEngine.Random.value;
             float sum = 0f;
-            GameObject target2 = null;
+            GameObject chosen = null;
             foreach (var npc in target)
             {
                 sum += npc.CharacterSpawnChance;
                 if (rng < sum)
                 {
-                    target2 = npc.CharacterGameObject;
+                    chosen = npc.CharacterGameObject;
                     break;
 
                 }
             }
-            return target2;
+            return chosen;
         }
     }
 }
