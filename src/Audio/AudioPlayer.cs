@@ -212,28 +212,28 @@ namespace Audio
         /// audioSources on its first tick. Unpause only raises the volume of a source that is
         /// already tracked.
         /// </summary>
-        private void Fade(bool _in, AudioSource _as,bool unpause = false, List<AudioSource> audioSources = null)
+        private void Fade(bool fadeIn, AudioSource source,bool unpause = false, List<AudioSource> audioSources = null)
         {
-            if (_in)
+            if (fadeIn)
             {
                 if (unpause)
                 {
-                    DOTween.To(x => _as.volume = x, _as.volume, maxValueVolume, fadeDuration)
+                    DOTween.To(x => source.volume = x, source.volume, maxValueVolume, fadeDuration)
                         .OnStart(() =>
                         {});
                     return;
                 }
                 
-                DOTween.To(x => _as.volume = x, _as.volume, maxValueVolume, fadeDuration)
+                DOTween.To(x => source.volume = x, source.volume, maxValueVolume, fadeDuration)
                     .OnStart(() =>
                     {
-                        _as.Play();
-                        audioSources.Add(_as);
+                        source.Play();
+                        audioSources.Add(source);
                     });
             }
             else
             {
-                DOTween.To(x => _as.volume = x, _as.volume, minValueVolume, fadeDuration)
+                DOTween.To(x => source.volume = x, source.volume, minValueVolume, fadeDuration)
                     .OnComplete(() =>
                     {
                     });

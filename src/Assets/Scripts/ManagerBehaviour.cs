@@ -516,12 +516,12 @@ namespace Assets.Scripts
 
                 var now = DateTime.Now;
                 var managerTime = DataGM.ManagerData.GetDateTime(_saveKey + _managerID);
-                var cashedSavedTimeoutSeconds = _assignTimeoutSeconds + (int)(_assignSecondsIncreaseByLevel * Level);
+                var timeoutSeconds = _assignTimeoutSeconds + (int)(_assignSecondsIncreaseByLevel * Level);
 
-                if (managerTime.AddSeconds(cashedSavedTimeoutSeconds) > DataGM.LogoutDateTime.GetDateTime())
+                if (managerTime.AddSeconds(timeoutSeconds) > DataGM.LogoutDateTime.GetDateTime())
                 {
                     var targetSeconds = (DataGM.LogoutDateTime.GetDateTime() - managerTime).TotalSeconds;
-                    var offTimeSeconds = cashedSavedTimeoutSeconds - targetSeconds;
+                    var offTimeSeconds = timeoutSeconds - targetSeconds;
 
                     var building = DataGM.ManagerData.GetAttachedBuilding(_saveKey + _managerID + AttachString + "_custom");
 

@@ -183,22 +183,22 @@ namespace Assets.Scripts
             _happinessValue = tmpHapValue;
         }
 
-        internal void RestaurantOfflineHappinessTick(float secondsWorked = 0, float managerColdown = 1)
+        internal void RestaurantOfflineHappinessTick(float secondsWorked = 0, float managerCooldown = 1)
         {
             float hapValue = (float)_happinessValue / _itemManagers.Count;
-            hapValue *= secondsWorked / managerColdown;
+            hapValue *= secondsWorked / managerCooldown;
             ConsumablesGM.SetHappinessCount(RestaurantID, (int)hapValue);
         }
 
-        internal void RestaurantTick(bool offineMode = false, float secondsWorked = 0, float managerColdown = 1)
+        internal void RestaurantTick(bool offlineMode = false, float secondsWorked = 0, float managerCooldown = 1)
         {
-            if (!offineMode)
+            if (!offlineMode)
             {
                 ConsumablesGM.DollarsCount += (int)_tickValue;
             }
             else
             {
-                OfflineRewardManager.AddOfflineReward(_tickValue / _itemManagers.Count * (secondsWorked / managerColdown));
+                OfflineRewardManager.AddOfflineReward(_tickValue / _itemManagers.Count * (secondsWorked / managerCooldown));
             }
         }
 

@@ -164,13 +164,13 @@ namespace Assets.BusinessTycoon.Scripts
 
         private void LoadSaveData()
         {
-            float savedleLevel = Assets.Scripts.DataGM.ItemsData.GetLevel(Name + Index + _levelString + _restaurantGM.RestaurantID);
+            float savedLevel = Assets.Scripts.DataGM.ItemsData.GetLevel(Name + Index + _levelString + _restaurantGM.RestaurantID);
 
-            if (Level > savedleLevel) 
+            if (Level > savedLevel) 
             {
                 return;
             }
-            Level = savedleLevel;
+            Level = savedLevel;
         }
 
         private void SetSaveData()

@@ -330,7 +330,7 @@ namespace Assets.Scripts.NPC
                 return;
             }
 
-            var kosfOfSpeed = GlobalGameManager.Instance.HappinessAnimationSettings_.AnimationSpeed;
+            var animationSpeed = GlobalGameManager.Instance.HappinessAnimationSettings_.AnimationSpeed;
 
             GameObject image = Instantiate(GlobalGameManager.Instance.HappinessGameObject,
                 GlobalGameManager.Instance.ContentParent.transform);
@@ -343,7 +343,7 @@ namespace Assets.Scripts.NPC
             var distance = Vector2.Distance(transform.position,
                 GlobalGameManager.Instance.HappinessImage.position);
 
-            var duration = distance / kosfOfSpeed;
+            var duration = distance / animationSpeed;
 
             rt.DOMove(GlobalGameManager.Instance.HappinessImage.position, duration, false)
                 .SetEase(GlobalGameManager.Instance.HappinessAnimationSettings_.AnimationCurve)
@@ -383,7 +383,7 @@ namespace Assets.Scripts.NPC
                 return;
             }
 
-            var kosfOfSpeed = GlobalGameManager.Instance.HappinessAnimationSettings_.AnimationSpeed;
+            var animationSpeed = GlobalGameManager.Instance.HappinessAnimationSettings_.AnimationSpeed;
 
             GameObject image = null;
 
@@ -408,7 +408,7 @@ namespace Assets.Scripts.NPC
                 distance = Vector2.Distance(transform.position,
                     GlobalGameManager.Instance.HardCurrencyImage.position);
 
-            var duration = distance / kosfOfSpeed;
+            var duration = distance / animationSpeed;
 
             if (softCurrency)
             {

@@ -90,13 +90,13 @@ namespace Assets.Scripts.NPC
         
         private void LateUpdate()
         {
-            var str = _localGm.HumanStructList.Count + _localGm.ThiefStructList.Count;
-            if (_lastCharListCount == str) return;
-            if (_lastCharListCount != str)
+            var charactersCount = _localGm.HumanStructList.Count + _localGm.ThiefStructList.Count;
+            if (_lastCharListCount == charactersCount) return;
+            if (_lastCharListCount != charactersCount)
             {
                 SiblingInspect();
             }
-            _lastCharListCount = str;
+            _lastCharListCount = charactersCount;
 
         }
 
