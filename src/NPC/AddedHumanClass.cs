@@ -6,7 +6,7 @@ namespace NPC
 {
     public class AddedHumanClass : AddedBehaviourClass
     {
-        internal HumanBehaviour SelfBehaviour;
+        internal new HumanBehaviour SelfBehaviour;
         private readonly RestaurantGM _localGm;
 
         internal AddedHumanClass(RectTransform rectTransform, HumanBehaviour humanBehaviour, RestaurantGM localGm)

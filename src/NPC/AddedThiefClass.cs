@@ -5,7 +5,7 @@ namespace NPC
 {
     public class AddedThiefClass : AddedBehaviourClass
     {
-        internal ThiefBehaviour SelfBehaviour;
+        internal new ThiefBehaviour SelfBehaviour;
         private readonly RestaurantGM _localGm;
 
         internal AddedThiefClass(RectTransform rectTransform, ThiefBehaviour thiefBehaviour, RestaurantGM localGm)

@@ -8,7 +8,6 @@ using OfflineReward;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Random = System.Random;
 
 namespace Assets.Scripts
 {
