@@ -115,7 +115,7 @@ namespace Assets.Scripts
             internal static BuildingsEnum GetAttachedBuilding(string key)
             {
                 BuildingsEnum result = (BuildingsEnum)(-1);
-                if (UnityEngine.PlayerPrefs.HasKey(key))
+                if (PlayerPrefs.HasKey(key))
                 {
                     result = (BuildingsEnum)DataGM.GetInt(key);
                 }
@@ -124,26 +124,24 @@ namespace Assets.Scripts
 
             internal static DateTime GetDateTime(string key)
             {
-                var value = System.DateTime.MinValue;
-                if (UnityEngine.PlayerPrefs.HasKey(key))
+                var value = DateTime.MinValue;
+                if (PlayerPrefs.HasKey(key))
                 {
-                    long lng = DataGM.GetLong(key);
-                    value = System.DateTime.FromBinary(lng);
+                    value = DateTime.FromBinary(DataGM.GetLong(key));
                 }
                 return value;
             }
-            public static void SetDateTime(string key, System.DateTime value)
+            public static void SetDateTime(string key, DateTime value)
             {
-                long lng = value.ToBinary();
-                DataGM.SetLong(key, lng);
+                DataGM.SetLong(key, value.ToBinary());
             }
 
             internal static void ExpandTime(string key, int secondsCount)
             {
                 var result = GetDateTime(key);
-                if ((int)(result - System.DateTime.Now).TotalSeconds < 0)
+                if ((int)(result - DateTime.Now).TotalSeconds < 0)
                 {
-                    result = System.DateTime.Now;
+                    result = DateTime.Now;
                 }
                 var newDateTime = result.AddSeconds(secondsCount);
                 SetDateTime(key, newDateTime);
@@ -151,8 +149,7 @@ namespace Assets.Scripts
 
             internal static void ResetTime(string key)
             {
-                var result = System.DateTime.MinValue;
-                SetDateTime(key, result);
+                SetDateTime(key, DateTime.MinValue);
             }
 
             internal static int GetSecondsCount(string key)
@@ -207,11 +204,10 @@ namespace Assets.Scripts
 
             internal static DateTime GetDateTime()
             {
-                var value = System.DateTime.MinValue;
+                var value = DateTime.MinValue;
                 if (PlayerPrefs.HasKey(dateTimeOfflineStaticKey))
                 {
-                    long lng = DataGM.GetLong(dateTimeOfflineStaticKey);
-                    value = System.DateTime.FromBinary(lng);
+                    value = DateTime.FromBinary(DataGM.GetLong(dateTimeOfflineStaticKey));
                 }
                 return value;
             }
@@ -228,8 +224,7 @@ namespace Assets.Scripts
 
             internal static void SetCurrentDateTime()
             {
-                long lng = System.DateTime.Now.ToBinary();
-                DataGM.SetLong(dateTimeOfflineStaticKey, lng);
+                DataGM.SetLong(dateTimeOfflineStaticKey, DateTime.Now.ToBinary());
             }
         }
 

@@ -127,7 +127,7 @@ namespace Assets.Scripts.NPC
         }
 
      
-        private IEnumerator ShowDialogsAfterCetainPeriodOfTime(float startTime)
+        private IEnumerator ShowDialogsAfterCetainPeriodOfTime(float waitTime)
         {
             yield return new WaitUntil(() => isInPlace);
 
@@ -136,11 +136,11 @@ namespace Assets.Scripts.NPC
             _dialogWindowTextMeshProUgui.text =
                 GlobalGameManager.Instance.HumanPhrases_.StartTimeDialogs[
                     Random.Range(0, GlobalGameManager.Instance.HumanPhrases_.StartTimeDialogs.Count)];
-            yield return new WaitForSeconds(startTime / 3f);
+            yield return new WaitForSeconds(waitTime / 3f);
             _dialogWindowTextMeshProUgui.text =
                 GlobalGameManager.Instance.HumanPhrases_.MiddleTimeDialogs[
                     Random.Range(0, GlobalGameManager.Instance.HumanPhrases_.MiddleTimeDialogs.Count)];
-            yield return new WaitForSeconds(startTime / 3f);
+            yield return new WaitForSeconds(waitTime / 3f);
             _dialogWindowTextMeshProUgui.text =
                 GlobalGameManager.Instance.HumanPhrases_.EndTimeDialogs[
                     Random.Range(0, GlobalGameManager.Instance.HumanPhrases_.EndTimeDialogs.Count)];
